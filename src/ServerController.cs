@@ -7,6 +7,7 @@ using System.IO;
 public class ServerController : MonoBehaviour {
 
     private Coroutine stop;
+    public string VideoAdsUrl = "https://app.calvavo.com/video_ads.php";
 
     /// <summary>
     /// Runs the download and a 3-second fallback timer side by side; the first to decide the video
@@ -22,7 +23,7 @@ public class ServerController : MonoBehaviour {
 
     IEnumerator DownloadMyVideo()
     {
-        WWW www = new WWW("https://app.calvavo.com/video_ads.php");
+        WWW www = new WWW(VideoAdsUrl);
         yield return www;
         // On a request error nothing else happens here, leaving the fallback timer to load the
         // scene.
