@@ -45,8 +45,9 @@ public class GameTests : IDisposable
     {
         GamePlayScene.Build();
         Engine.Frame(0.1f);
-        Find<UIController>().StartMyGame();
-        return Find<UIController>();
+        UIController ui = Find<UIController>();
+        ui.StartMyGame();
+        return ui;
     }
 
     static void Hold(bool held)

@@ -25,13 +25,14 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             frameCount++;
-            foreach (MonoBehaviour mb in Behaviours())
+            MonoBehaviour[] behaviours = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
+            foreach (MonoBehaviour mb in behaviours)
                 if (!mb.started && Live(mb))
                 {
                     mb.started = true;
                     mb.Send("Start");
                 }
-            foreach (MonoBehaviour mb in Behaviours())
+            foreach (MonoBehaviour mb in behaviours)
                 if (mb.started && Live(mb))
                     mb.Send("Update");
             foreach (Coroutine routine in routines.ToArray())
@@ -60,8 +61,6 @@ namespace UnityEngine
             doomed.Clear();
             nextScene = null;
         }
-
-        static MonoBehaviour[] Behaviours() => objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
 
         static bool Live(MonoBehaviour mb) => mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy && mb;
 
