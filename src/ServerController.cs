@@ -11,7 +11,7 @@ public class ServerController : MonoBehaviour {
 
     /// <summary>
     /// Runs the download and a 3-second fallback timer side by side; the first to decide the video
-    /// state loads the scene.
+    /// state loads the scene, unless a valid video response arrives before the timer's load.
     /// </summary>
     private void Start()
     {
@@ -34,8 +34,8 @@ public class ServerController : MonoBehaviour {
 
             if (video.status)
             {
-                 // A valid video response cancels the fallback timer so it cannot clear IsVideoOff
-                 // while downloading.
+                 // A valid video response cancels the fallback timer, or the scene load it started,
+                 // so neither clears IsVideoOff nor loads the scene while downloading.
                  StopCoroutine(stop);
 
                 Prefences.IsVideoOff = true;
@@ -89,7 +89,7 @@ public class ServerController : MonoBehaviour {
         }
 
         Prefences.IsVideoOff = false;
-        StartCoroutine(loadMyScene());
+        stop = StartCoroutine(loadMyScene());
 
     }
 

@@ -42,7 +42,7 @@ public class UIController : MonoBehaviour
         GameName.text = Prefences.MyVideoInfo.title;
 
 
-        // These subscriptions are never removed here, so each enable adds another handler.
+        // Removed again in OnDisable, so each enable adds one handler.
         PlayerController.UpdateLevelInfo += UpdateLevelInfo;
         PlayerController.UpdateLevelBar += UpdateLevelBar;
 
@@ -59,10 +59,16 @@ public class UIController : MonoBehaviour
 
     }
 
+    void OnDisable()
+    {
+        PlayerController.UpdateLevelInfo -= UpdateLevelInfo;
+        PlayerController.UpdateLevelBar -= UpdateLevelBar;
+    }
+
 
     /// <summary>
-    /// Once the player holds, the overlay and video are hidden and the video loop coroutine is
-    /// stopped.
+    /// Once the player holds, the overlay and video are hidden and the video and its loop coroutine
+    /// are stopped.
     /// </summary>
     void Update()
     {
@@ -73,6 +79,7 @@ public class UIController : MonoBehaviour
             if(StopSound != null)
             {
                 StopCoroutine(StopSound);
+                videoPlayer.Stop();
             }
 
         }

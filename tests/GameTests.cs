@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.Video;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -61,7 +62,10 @@ public class GameTests : IDisposable
 
     static Transform TopRing() => LevelManager.currentLevel.transform.Cast<Transform>().First();
 
-    static HttpListener Serve(out string url, string json, int status = 200)
+    const string Promo = "{\"status\":true,\"video_url\":\"VIDEO_URL\",\"package_name\":\"com.example.promo\",\"title\":\"Promo\"}";
+
+    // With answers, each request waits for one release of it.
+    static HttpListener Serve(out string url, string json, int status = 200, SemaphoreSlim answers = null)
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -75,6 +79,7 @@ public class GameTests : IDisposable
         {
             for (HttpListenerContext context; (context = Next(server)) != null;)
             {
+                answers?.Wait();
                 bool isVideo = context.Request.Url.AbsolutePath.EndsWith(".mp4");
                 byte[] body = Encoding.UTF8.GetBytes(isVideo ? "VIDEO" : json.Replace("VIDEO_URL", video));
                 context.Response.StatusCode = isVideo ? 200 : status;
@@ -98,11 +103,12 @@ public class GameTests : IDisposable
         }
     }
 
-    static float Splash(string url)
+    static float Splash(string url, Action first = null)
     {
         bool loaded = false;
         Engine.Scenes["GamePlay"] = () => loaded = true;
         new GameObject("Splash").AddComponent<ServerController>().VideoAdsUrl = url;
+        first?.Invoke();
         float start = Time.time;
         while (!loaded && Time.time - start < 10f)
         {
@@ -116,12 +122,34 @@ public class GameTests : IDisposable
     [Fact]
     public void SplashDownloadsThePromotedVideoAndLoadsGamePlay()
     {
-        using HttpListener server = Serve(out string url, "{\"status\":true,\"video_url\":\"VIDEO_URL\",\"package_name\":\"com.example.promo\",\"title\":\"Promo\"}");
+        using HttpListener server = Serve(out string url, Promo);
         Assert.True(Splash(url) < 4.5f);
         Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + "/videoFile.mp4"));
         Assert.Equal("Promo", Prefences.MyVideoInfo.title);
         Assert.Equal("com.example.promo", Prefences.MyVideoInfo.package_name);
         Assert.True(Prefences.IsVideoOff);
+    }
+
+    [Fact]
+    public void VideoInfoAfterTheFallbackTimerStillWaitsForTheVideo()
+    {
+        SemaphoreSlim answers = new SemaphoreSlim(0);
+        using HttpListener server = Serve(out string url, Promo, answers: answers);
+        Splash(url, () =>
+        {
+            Frames(3.5f);
+            answers.Release();
+            for (int i = 0; i < 200 && !Prefences.IsVideoOff; i++)
+            {
+                Thread.Sleep(10);
+                Engine.Frame(0.001f);
+            }
+            Frames(2f);
+            Assert.Contains(Engine.Objects, o => o.name == "Splash");
+            answers.Release();
+        });
+        Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + "/videoFile.mp4"));
+        Assert.Equal("Promo", Prefences.MyVideoInfo.title);
     }
 
     [Theory]
@@ -151,12 +179,14 @@ public class GameTests : IDisposable
         Assert.NotNull(ui.image.texture);
         ui.VideoLink();
         Assert.Contains("Open URL: https://play.google.com/store/apps/details?id=com.example.promo", output.ToString());
+        Assert.True(Find<VideoPlayer>().isPlaying);
 
         ui.StartMyGame();
         Assert.False(ui.MainDialog.activeSelf || ui.HoldImage.activeSelf || ui.MyVideoObject.activeSelf);
         Assert.True(PlayerController.startGame);
         Hold(true);
         Assert.True(PlayerController.Instance.GetComponent<Rigidbody>().velocity.y <= -7f);
+        Assert.False(Find<VideoPlayer>().isPlaying);
     }
 
     [Fact]
@@ -248,6 +278,8 @@ public class GameTests : IDisposable
     public void TheBaseCompletesTheLevelAndBuildsTheNextOne()
     {
         UIController ui = Play();
+        ui.gameObject.SetActive(false);
+        ui.gameObject.SetActive(true);
         int rings = LevelManager.totalAmount;
         Assert.True(GamePlayScene.Hit("Base"));
         Assert.True(PlayerController.Instance.LevelCompleteDialog.activeSelf);

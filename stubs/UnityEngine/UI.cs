@@ -57,6 +57,13 @@ namespace UnityEngine.Video
             startedAt = Time.time;
             Console.WriteLine("Video playing: " + url);
         }
+
+        public void Stop()
+        {
+            if (isPlaying)
+                Console.WriteLine("Video stopped: " + url);
+            startedAt = float.NegativeInfinity;
+        }
     }
 }
 
