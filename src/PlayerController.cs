@@ -334,7 +334,7 @@ public class PlayerController : MonoBehaviour
             if (time < 1 && time > 0.5f)
             {
                 var smoke = Instantiate(SmokeEffect);
-                smoke.transform.position = transform.position + new Vector3(transform.position.x, -0.8f, transform.position.z);
+                smoke.transform.position = transform.position + new Vector3(0f, -0.8f, 0f);
                 Destroy(smoke, 0.2f);
                 FlameEffect.SetActive(false);
             }
@@ -349,8 +349,9 @@ public class PlayerController : MonoBehaviour
                 StopPerfactIncreaseBar = null;
                 PerfactBar.transform.parent.gameObject.SetActive(false);
                 ExtraPoints.SetActive(true);
-                ExtraPoints.transform.position = transform.position + new Vector3(transform.position.x, -1f, transform.position.z);
+                ExtraPoints.transform.position = transform.position + new Vector3(0f, -1f, 0f);
                 PlayerPrefs.SetInt(Prefences.TOTAL_POINTS, PlayerPrefs.GetInt(Prefences.TOTAL_POINTS, 0) + 50);
+                PointsCount.text = PlayerPrefs.GetInt(Prefences.TOTAL_POINTS, 0).ToString();
 
                 yield break;
             }
@@ -365,7 +366,7 @@ public class PlayerController : MonoBehaviour
         {
             time -= Time.deltaTime;
             Debug.Log("print in corountine");
-            PerfactBar.fillAmount = time / 2;
+            PerfactBar.fillAmount = time / 1.5f;
             yield return null;
         }
         PerfactBar.transform.parent.gameObject.SetActive(false);
