@@ -212,7 +212,7 @@ public class PlayerController : MonoBehaviour
         StopPerfactIncreaseBar = null;
         yield return new WaitForSeconds(1.5f);
         Destroy(LevelManager.currentLevel);
-        UpdateLevelInfo("LOSE");
+        UpdateLevelInfo(Prefences.LOSE);
         fillAmount = 0;
 
         this.gameObject.GetComponent<MeshRenderer>().enabled = true;
@@ -235,7 +235,7 @@ public class PlayerController : MonoBehaviour
         startGame = true;
         WinParticle.SetActive(false);
         Destroy(LevelManager.currentLevel);
-        UpdateLevelInfo("WON");
+        UpdateLevelInfo(Prefences.WON);
 
         fillAmount = 0;
         PlayerInitialPosition = Prefences.PlayerSecondPosition;

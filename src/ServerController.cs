@@ -45,7 +45,7 @@ public class ServerController : MonoBehaviour {
                 if (www_video.error == null)
                 {
                     // UIController plays the file from this same path.
-                    File.WriteAllBytes(Application.persistentDataPath + "/videoFile.mp4", www_video.bytes);
+                    File.WriteAllBytes(Application.persistentDataPath + Prefences.FILE_NAME, www_video.bytes);
                     Prefences.MyVideoInfo.package_name = video.package_name;
                     Prefences.MyVideoInfo.title = video.title;
                     

@@ -35,8 +35,8 @@ public class UIController : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        currentLevel.text = PlayerPrefs.GetInt("CURRENT_LEVEL", START_LEVEL).ToString();
-        nextLevel.text = (PlayerPrefs.GetInt("CURRENT_LEVEL", START_LEVEL) + 1).ToString();
+        currentLevel.text = PlayerPrefs.GetInt(Prefences.CURRENT_LEVEL, START_LEVEL).ToString();
+        nextLevel.text = (PlayerPrefs.GetInt(Prefences.CURRENT_LEVEL, START_LEVEL) + 1).ToString();
 
         //Video
         GameName.text = Prefences.MyVideoInfo.title;
@@ -100,7 +100,7 @@ public class UIController : MonoBehaviour
         }
         // Only the exact string "LOSE" opens the game-over dialog; every other status counts as a
         // win and advances the level.
-        if (status == "LOSE")
+        if (status == Prefences.LOSE)
         {
             GameOverDialog.SetActive(true);
         }
@@ -120,11 +120,11 @@ public class UIController : MonoBehaviour
         StopAllCoroutines();
         fillAmount = 0;
         fillImage.fillAmount = 0;
-        int level_point = PlayerPrefs.GetInt("CURRENT_LEVEL", START_LEVEL);
+        int level_point = PlayerPrefs.GetInt(Prefences.CURRENT_LEVEL, START_LEVEL);
         level_point += 1;
-        PlayerPrefs.SetInt("CURRENT_LEVEL", level_point);
-        currentLevel.text = PlayerPrefs.GetInt("CURRENT_LEVEL", START_LEVEL).ToString();
-        nextLevel.text = (PlayerPrefs.GetInt("CURRENT_LEVEL", START_LEVEL) + 1).ToString();
+        PlayerPrefs.SetInt(Prefences.CURRENT_LEVEL, level_point);
+        currentLevel.text = PlayerPrefs.GetInt(Prefences.CURRENT_LEVEL, START_LEVEL).ToString();
+        nextLevel.text = (PlayerPrefs.GetInt(Prefences.CURRENT_LEVEL, START_LEVEL) + 1).ToString();
         LevelManager.Instance.InstantiateLevel();
     }
 
@@ -229,7 +229,7 @@ public class UIController : MonoBehaviour
             videoPlayer.EnableAudioTrack(0, true);
             videoPlayer.SetTargetAudioSource(0, audioSource);
             // Must match the path ServerController writes the downloaded file to.
-            videoPlayer.url = Application.persistentDataPath + "/videoFile.mp4";
+            videoPlayer.url = Application.persistentDataPath + Prefences.FILE_NAME;
         }
     
 

@@ -124,7 +124,7 @@ public class GameTests : IDisposable
     {
         using HttpListener server = Serve(out string url, Promo);
         Assert.True(Splash(url) < 4.5f);
-        Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + "/videoFile.mp4"));
+        Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + Prefences.FILE_NAME));
         Assert.Equal("Promo", Prefences.MyVideoInfo.title);
         Assert.Equal("com.example.promo", Prefences.MyVideoInfo.package_name);
         Assert.True(Prefences.IsVideoOff);
@@ -148,7 +148,7 @@ public class GameTests : IDisposable
             Assert.Contains(Engine.Objects, o => o.name == "Splash");
             answers.Release();
         });
-        Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + "/videoFile.mp4"));
+        Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + Prefences.FILE_NAME));
         Assert.Equal("Promo", Prefences.MyVideoInfo.title);
     }
 
@@ -160,14 +160,14 @@ public class GameTests : IDisposable
         using HttpListener server = Serve(out string url, json, status);
         Splash(url);
         Assert.False(Prefences.IsVideoOff);
-        Assert.False(File.Exists(Application.persistentDataPath + "/videoFile.mp4"));
+        Assert.False(File.Exists(Application.persistentDataPath + Prefences.FILE_NAME));
     }
 
     [Fact]
     public void MainMenuShowsTheSavedLevelAndPlaysThePromoUntilThePlayerHolds()
     {
         PlayerPrefs.SetInt(Prefences.CURRENT_LEVEL, 4);
-        File.WriteAllText(Application.persistentDataPath + "/videoFile.mp4", "VIDEO");
+        File.WriteAllText(Application.persistentDataPath + Prefences.FILE_NAME, "VIDEO");
         Prefences.IsVideoOff = true;
         Prefences.MyVideoInfo.title = "Promo";
         Prefences.MyVideoInfo.package_name = "com.example.promo";
