@@ -16,7 +16,7 @@ public class Prefences : MonoBehaviour
         public static string title;
     }
 
-    public static bool IsVideoOff = false;
+    public static bool IsVideoOn = false;
 
     public const string ADS_FREE = "ADS_FREE";
     public const string PLAY_BALL = "PLAY_BALL";

@@ -35,10 +35,10 @@ public class ServerController : MonoBehaviour {
             if (video.status)
             {
                  // A valid video response cancels the fallback timer, or the scene load it started,
-                 // so neither clears IsVideoOff nor loads the scene while downloading.
+                 // so neither clears IsVideoOn nor loads the scene while downloading.
                  StopCoroutine(stop);
 
-                Prefences.IsVideoOff = true;
+                Prefences.IsVideoOn = true;
                 Debug.Log(video.video_url);
                 WWW www_video = new WWW(video.video_url);
                 yield return www_video;
@@ -55,14 +55,14 @@ public class ServerController : MonoBehaviour {
                 }
                 else
                 {
-                    Prefences.IsVideoOff = false;
+                    Prefences.IsVideoOn = false;
                     StartCoroutine(loadMyScene());
                 }
                     
             }
             else
             {
-                Prefences.IsVideoOff = false;
+                Prefences.IsVideoOn = false;
                 StartCoroutine(loadMyScene());
             }
                       
@@ -88,7 +88,7 @@ public class ServerController : MonoBehaviour {
             yield return null;
         }
 
-        Prefences.IsVideoOff = false;
+        Prefences.IsVideoOn = false;
         stop = StartCoroutine(loadMyScene());
 
     }

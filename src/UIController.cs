@@ -46,8 +46,7 @@ public class UIController : MonoBehaviour
         PlayerController.UpdateLevelInfo += UpdateLevelInfo;
         PlayerController.UpdateLevelBar += UpdateLevelBar;
 
-        // Despite its name, IsVideoOff true means a video was fetched and should play.
-        if (Prefences.IsVideoOff)
+        if (Prefences.IsVideoOn)
         {
             MyVideoObject.SetActive(true);
             StopSound = StartCoroutine(playVideo());

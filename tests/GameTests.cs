@@ -27,7 +27,7 @@ public class GameTests : IDisposable
         // The events outlive the scene's objects; a new scene subscribes afresh.
         foreach (string name in new[] { "UpdateLevelInfo", "UpdateLevelBar" })
             typeof(PlayerController).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        Prefences.IsVideoOff = false;
+        Prefences.IsVideoOn = false;
         Prefences.MyVideoInfo.title = Prefences.MyVideoInfo.package_name = null;
         Console.SetOut(output);
     }
@@ -127,7 +127,7 @@ public class GameTests : IDisposable
         Assert.Equal("VIDEO", File.ReadAllText(Application.persistentDataPath + Prefences.FILE_NAME));
         Assert.Equal("Promo", Prefences.MyVideoInfo.title);
         Assert.Equal("com.example.promo", Prefences.MyVideoInfo.package_name);
-        Assert.True(Prefences.IsVideoOff);
+        Assert.True(Prefences.IsVideoOn);
     }
 
     [Fact]
@@ -139,7 +139,7 @@ public class GameTests : IDisposable
         {
             Frames(3.5f);
             answers.Release();
-            for (int i = 0; i < 200 && !Prefences.IsVideoOff; i++)
+            for (int i = 0; i < 200 && !Prefences.IsVideoOn; i++)
             {
                 Thread.Sleep(10);
                 Engine.Frame(0.001f);
@@ -159,7 +159,7 @@ public class GameTests : IDisposable
     {
         using HttpListener server = Serve(out string url, json, status);
         Splash(url);
-        Assert.False(Prefences.IsVideoOff);
+        Assert.False(Prefences.IsVideoOn);
         Assert.False(File.Exists(Application.persistentDataPath + Prefences.FILE_NAME));
     }
 
@@ -168,7 +168,7 @@ public class GameTests : IDisposable
     {
         PlayerPrefs.SetInt(Prefences.CURRENT_LEVEL, 4);
         File.WriteAllText(Application.persistentDataPath + Prefences.FILE_NAME, "VIDEO");
-        Prefences.IsVideoOff = true;
+        Prefences.IsVideoOn = true;
         Prefences.MyVideoInfo.title = "Promo";
         Prefences.MyVideoInfo.package_name = "com.example.promo";
         GamePlayScene.Build();
