@@ -28,7 +28,7 @@ public class PlayerController : MonoBehaviour
     RaycastHit hit;
     Vector3 PlayerInitialPosition;
     bool isGround;
-    Coroutine stop;
+    Coroutine StopMoveFast;
     bool MoveFastStart;
     float fillAmount = 0;
     GameObject NewLayer;
@@ -179,7 +179,7 @@ public class PlayerController : MonoBehaviour
                 SoundManager.Instance.GameOverSound();
                 StopAllCoroutines();
                 rb.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePosition | RigidbodyConstraints.FreezePositionZ;
-                StopCoroutine(stop);
+                StopCoroutine(StopMoveFast);
                 StartCoroutine(ShowGameOver());
                 GetComponent<SphereCollider>().enabled = false;
                 Handheld.Vibrate();
@@ -195,11 +195,11 @@ public class PlayerController : MonoBehaviour
         else if (collision.collider.CompareTag("Base"))
         {
             SoundManager.Instance.LevelCompleteSound();
-            StopCoroutine(stop);
+            StopCoroutine(StopMoveFast);
             StopAllCoroutines();
             GetComponent<SphereCollider>().enabled = false;
             startGame = false;
-            StartCoroutine(ShowLevelCComplete());
+            StartCoroutine(ShowLevelComplete());
         }
     }
 
@@ -221,7 +221,7 @@ public class PlayerController : MonoBehaviour
         followpoint.position = PlayerInitialPosition;
     }
 
-    IEnumerator ShowLevelCComplete()
+    IEnumerator ShowLevelComplete()
     {
         PerfactBar.transform.parent.gameObject.SetActive(false);
         time = 0;
@@ -264,7 +264,7 @@ public class PlayerController : MonoBehaviour
                         {
                             StopPerfactIncreaseBar = StartCoroutine(IncreasePerfactBar());
                         }
-                        stop = StartCoroutine(MoveFast());
+                        StopMoveFast = StartCoroutine(MoveFast());
 
                     }
                     Strip.SetActive(true);
@@ -295,7 +295,7 @@ public class PlayerController : MonoBehaviour
                     {
                         StopPerfactIncreaseBar = StartCoroutine(IncreasePerfactBar());
                     }
-                    stop = StartCoroutine(MoveFast());
+                    StopMoveFast = StartCoroutine(MoveFast());
 
                 }
                 Strip.SetActive(true);

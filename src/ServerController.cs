@@ -6,7 +6,7 @@ using System.IO;
 
 public class ServerController : MonoBehaviour {
 
-    private Coroutine stop;
+    private Coroutine StopSceneLoad;
     public string VideoAdsUrl = "https://app.calvavo.com/video_ads.php";
 
     /// <summary>
@@ -17,7 +17,7 @@ public class ServerController : MonoBehaviour {
     {
     
         StartCoroutine(DownloadMyVideo());
-        stop = StartCoroutine(LoadScene());
+        StopSceneLoad = StartCoroutine(LoadScene());
 
     }
 
@@ -36,7 +36,7 @@ public class ServerController : MonoBehaviour {
             {
                  // A valid video response cancels the fallback timer, or the scene load it started,
                  // so neither clears IsVideoOn nor loads the scene while downloading.
-                 StopCoroutine(stop);
+                 StopCoroutine(StopSceneLoad);
 
                 Prefences.IsVideoOn = true;
                 Debug.Log(video.video_url);
@@ -89,7 +89,7 @@ public class ServerController : MonoBehaviour {
         }
 
         Prefences.IsVideoOn = false;
-        stop = StartCoroutine(loadMyScene());
+        StopSceneLoad = StartCoroutine(loadMyScene());
 
     }
 

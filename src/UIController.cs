@@ -26,8 +26,8 @@ public class UIController : MonoBehaviour
     string subject = "Stack Ball Fall";
     string body = "https://play.google.com/store/apps/details?id=com.renlero.stackballfall";
 
-    private Coroutine stop;
-    private Coroutine StopSound;
+    private Coroutine StopFillLevelBar;
+    private Coroutine StopVideo;
 
 
     /// <summary>
@@ -49,7 +49,7 @@ public class UIController : MonoBehaviour
         if (Prefences.IsVideoOn)
         {
             MyVideoObject.SetActive(true);
-            StopSound = StartCoroutine(playVideo());
+            StopVideo = StartCoroutine(playVideo());
         }
         else
         {
@@ -75,9 +75,9 @@ public class UIController : MonoBehaviour
         {
             HoldImage.SetActive(false);
             MyVideoObject.SetActive(false);
-            if(StopSound != null)
+            if(StopVideo != null)
             {
-                StopCoroutine(StopSound);
+                StopCoroutine(StopVideo);
                 videoPlayer.Stop();
             }
 
@@ -91,9 +91,9 @@ public class UIController : MonoBehaviour
     /// </summary>
     void UpdateLevelInfo(string status)
     {
-        if (stop != null)
+        if (StopFillLevelBar != null)
         {
-            StopCoroutine(stop);
+            StopCoroutine(StopFillLevelBar);
             fillAmount = 0;
             fillImage.fillAmount = 0;
         }
@@ -131,9 +131,9 @@ public class UIController : MonoBehaviour
     {
         fillAmount = 0;
         fillImage.fillAmount = 0;
-        if (stop != null)
+        if (StopFillLevelBar != null)
         {
-            StopCoroutine(stop);
+            StopCoroutine(StopFillLevelBar);
         }
         LevelManager.Instance.InstantiateLevel();
         PlayerController.Instance.ReStartMyGame();
@@ -147,14 +147,14 @@ public class UIController : MonoBehaviour
     /// </summary>
     void UpdateLevelBar(float fillAmount, float totalAmount)
     {
-        if(stop == null)
+        if(StopFillLevelBar == null)
         {
-            stop = StartCoroutine(FillLevelBar(fillAmount, totalAmount));
+            StopFillLevelBar = StartCoroutine(FillLevelBar(fillAmount, totalAmount));
         }
         else
         {
-            StopCoroutine(stop);
-            stop = StartCoroutine(FillLevelBar(fillAmount, totalAmount));
+            StopCoroutine(StopFillLevelBar);
+            StopFillLevelBar = StartCoroutine(FillLevelBar(fillAmount, totalAmount));
         }
      
     }
@@ -255,7 +255,7 @@ public class UIController : MonoBehaviour
 
 
         // Stored so Update can stop the newest loop iteration.
-        StopSound = StartCoroutine(playVideo(false));
+        StopVideo = StartCoroutine(playVideo(false));
 
     }
 
@@ -282,9 +282,9 @@ public class UIController : MonoBehaviour
     {
         fillAmount = 0;
         fillImage.fillAmount = 0;
-        if (stop != null)
+        if (StopFillLevelBar != null)
         {
-            StopCoroutine(stop);
+            StopCoroutine(StopFillLevelBar);
         }
         MainDialog.SetActive(true);
         LevelManager.Instance.InstantiateLevel();
