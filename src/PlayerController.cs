@@ -76,12 +76,11 @@ public class PlayerController : MonoBehaviour
         if (collision.collider.CompareTag("Pass"))
         {
             SoundManager.Instance.BallTapSound();
-            Vector3 vec = transform.position;
             followpoint.transform.position = transform.position;
             Transform tube = collision.transform.parent;
-            if (NewLayer == null || NewLayer!=collision.transform.parent.gameObject)
+            if (NewLayer == null || NewLayer!=tube.gameObject)
             {
-                NewLayer = collision.transform.parent.gameObject;
+                NewLayer = tube.gameObject;
                 paintCount = 20;
             }
             else
@@ -93,8 +92,7 @@ public class PlayerController : MonoBehaviour
                 int counted = tube.GetComponent<CountMytube>().Counted;
 
                 capMaterial = collision.gameObject.GetComponent<MeshRenderer>().material;
-                GameObject go = collision.collider.gameObject;
-                GameObject[] pieces = MeshCut.Cut(go, (transform.position), (this.transform.right), capMaterial);
+                GameObject[] pieces = MeshCut.Cut(collision.collider.gameObject, transform.position, transform.right, capMaterial);
                 if (pieces[1].GetComponent<Rigidbody>() == false)
                 {
                     pieces[1].AddComponent<Rigidbody>();
@@ -142,7 +140,6 @@ public class PlayerController : MonoBehaviour
             else
             {
                 var splat = Instantiate(PaintParticle);
-                splat.transform.position = vec;
                 splat.transform.position = new Vector3(transform.position.x, transform.position.y- 0.2f, transform.position.z);
                 Destroy(splat, 0.3f);
             }
